@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Windows.Forms;
+using Mono.Data.Sqlite;
 using Xunit;
 
 namespace wpCheck.Tests
@@ -45,6 +49,38 @@ namespace wpCheck.Tests
 			Directory.Delete(this.folder, true);
 		}
 
+		// Puts the program's empty database into the working folder and runs the given SQL on it.
+		private static void Database(string sql)
+		{
+			Directory.CreateDirectory("data");
+			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/data.mdb"), "data/data.mdb", true);
+			using(SqliteConnection connection = new SqliteConnection("Data Source=data/data.mdb"))
+			{
+				connection.Open();
+				new SqliteCommand(sql, connection).ExecuteNonQuery();
+			}
+		}
+
+		private static string FreeUrl()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return "http://127.0.0.1:" + port + "/";
+		}
+
+		// Opens the window, clicks Search and returns what the text box shows.
+		private string Search()
+		{
+			using(deepSearch window = new deepSearch())
+			{
+				window.Show();
+				((Button)Find(window, "button2")).PerformClick();
+				return Find(window, "rtbHTML").Text;
+			}
+		}
+
 		private static Control Find(Form form, string name)
 		{
 			return form.Controls.Find(name, true)[0];
@@ -62,6 +98,63 @@ namespace wpCheck.Tests
 				Assert.Empty(((ComboBox)Find(window, "cbSites")).Items);
 				Assert.Equal(new string[] { "Error" }, this.captions);
 			}
+		}
+
+		[Fact]
+		public void ListShowsPartnersWithTheirSite()
+		{
+			Database("INSERT INTO sites VALUES (1, 'shop'); INSERT INTO sites VALUES (2, 'blog');"
+				+ "INSERT INTO partners VALUES (1, 'Acme', 'http://acme/', 1); INSERT INTO partners VALUES (2, 'Zed', 'http://zed/', 2);"
+				+ "INSERT INTO partners VALUES (3, 'Lost', 'http://lost/', 9);");
+			using(deepSearch window = new deepSearch())
+			{
+				window.Show();
+				ComboBox list = (ComboBox)Find(window, "cbSites");
+				Assert.Equal(2, list.Items.Count);
+				Assert.Equal("Acme (shop)", list.GetItemText(list.Items[0]));
+				Assert.Equal("Zed (blog)", list.GetItemText(list.Items[1]));
+				Assert.Equal("http://acme/", list.SelectedValue);
+				Assert.Empty(this.captions);
+			}
+		}
+
+		[Fact]
+		public void SearchShowsThePartnersPage()
+		{
+			string url = FreeUrl();
+			Database("INSERT INTO sites VALUES (1, 'shop'); INSERT INTO partners VALUES (1, 'Acme', '" + url + "', 1);");
+			HttpListener listener = new HttpListener();
+			listener.Prefixes.Add(url);
+			listener.Start();
+			listener.BeginGetContext(delegate(IAsyncResult result)
+			{
+				HttpListenerContext context = listener.EndGetContext(result);
+				byte[] page = Encoding.UTF8.GetBytes("<html>Acme</html>");
+				context.Response.OutputStream.Write(page, 0, page.Length);
+				context.Response.Close();
+			}, null);
+			Assert.Equal("<html>Acme</html>", this.Search());
+			listener.Close();
+			Assert.Equal(new string[] { "Done" }, this.captions);
+		}
+
+		[Fact]
+		public void SearchWithNoPageOrNoPartnerSaysUnableToConnect()
+		{
+			Database("DELETE FROM partners");
+			Assert.Equal("UNABLE TO CONNECT", this.Search());
+			Database("INSERT INTO sites VALUES (1, 'shop'); INSERT INTO partners VALUES (1, 'Acme', '" + FreeUrl() + "', 1);");
+			Assert.Equal("UNABLE TO CONNECT", this.Search());
+			Assert.Equal(new string[] { "Done", "Done" }, this.captions);
+		}
+
+		[Fact]
+		public void SiteNameIsTheFirstConfigRow()
+		{
+			Database("DELETE FROM config");
+			Assert.Equal("", funzioni.getSiteName());
+			Database("INSERT INTO config VALUES ('first'); INSERT INTO config VALUES ('second');");
+			Assert.Equal("first", funzioni.getSiteName());
 		}
 	}
 }
