@@ -49,15 +49,17 @@ namespace wpCheck.Tests
 			Directory.Delete(this.folder, true);
 		}
 
-		// Puts the program's empty database into the working folder and runs the given SQL on it.
-		private static void Database(string sql)
+		// Puts the program's empty database into the working folder and runs the given SQL on it, with @url set.
+		private static void Database(string sql, string url)
 		{
 			Directory.CreateDirectory("data");
 			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/data.mdb"), "data/data.mdb", true);
 			using(SqliteConnection connection = new SqliteConnection("Data Source=data/data.mdb"))
 			{
 				connection.Open();
-				new SqliteCommand(sql, connection).ExecuteNonQuery();
+				SqliteCommand command = new SqliteCommand(sql, connection);
+				command.Parameters.AddWithValue("@url", url);
+				command.ExecuteNonQuery();
 			}
 		}
 
@@ -105,7 +107,7 @@ namespace wpCheck.Tests
 		{
 			Database("INSERT INTO sites VALUES (1, 'shop'); INSERT INTO sites VALUES (2, 'blog');"
 				+ "INSERT INTO partners VALUES (1, 'Acme', 'http://acme/', 1); INSERT INTO partners VALUES (2, 'Zed', 'http://zed/', 2);"
-				+ "INSERT INTO partners VALUES (3, 'Lost', 'http://lost/', 9);");
+				+ "INSERT INTO partners VALUES (3, 'Lost', 'http://lost/', 9);", null);
 			using(deepSearch window = new deepSearch())
 			{
 				window.Show();
@@ -122,7 +124,7 @@ namespace wpCheck.Tests
 		public void SearchShowsThePartnersPage()
 		{
 			string url = FreeUrl();
-			Database("INSERT INTO sites VALUES (1, 'shop'); INSERT INTO partners VALUES (1, 'Acme', '" + url + "', 1);");
+			Database("INSERT INTO sites VALUES (1, 'shop'); INSERT INTO partners VALUES (1, 'Acme', @url, 1);", url);
 			HttpListener listener = new HttpListener();
 			listener.Prefixes.Add(url);
 			listener.Start();
@@ -141,9 +143,9 @@ namespace wpCheck.Tests
 		[Fact]
 		public void SearchWithNoPageOrNoPartnerSaysUnableToConnect()
 		{
-			Database("DELETE FROM partners");
+			Database("DELETE FROM partners", null);
 			Assert.Equal("UNABLE TO CONNECT", this.Search());
-			Database("INSERT INTO sites VALUES (1, 'shop'); INSERT INTO partners VALUES (1, 'Acme', '" + FreeUrl() + "', 1);");
+			Database("INSERT INTO sites VALUES (1, 'shop'); INSERT INTO partners VALUES (1, 'Acme', @url, 1);", FreeUrl());
 			Assert.Equal("UNABLE TO CONNECT", this.Search());
 			Assert.Equal(new string[] { "Done", "Done" }, this.captions);
 		}
@@ -151,9 +153,9 @@ namespace wpCheck.Tests
 		[Fact]
 		public void SiteNameIsTheFirstConfigRow()
 		{
-			Database("DELETE FROM config");
+			Database("DELETE FROM config", null);
 			Assert.Equal("", funzioni.getSiteName());
-			Database("INSERT INTO config VALUES ('first'); INSERT INTO config VALUES ('second');");
+			Database("INSERT INTO config VALUES ('first'); INSERT INTO config VALUES ('second');", null);
 			Assert.Equal("first", funzioni.getSiteName());
 		}
 	}
