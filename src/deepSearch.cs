@@ -148,7 +148,7 @@ namespace wpCheck
 						{
 							DataRow dr;
 							dr = dt.NewRow();
-							dr["urlpage"] =(string) reader["urlpage"].ToString();
+							dr["urlpage"] = reader["urlpage"].ToString();
 							// The label joins the partner name with its site in brackets, so
 							// "Acme" on site "shop" shows as "Acme (shop)". Partners without a
 							// matching site row are left out by the inner join.

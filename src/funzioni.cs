@@ -28,7 +28,7 @@ namespace wpCheck
 					// returned.
 					if(reader.Read())
 					{
-						sitex = (string) reader["web"].ToString();
+						sitex = reader["web"].ToString();
 					}
 				}
 				finally
